@@ -2,6 +2,7 @@
 // .3dm named by its first argument (or a new document), reads a typed command line until the end of
 // input, standing in for the mouse on a shown window, and then prints the document.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Eto.Forms;
@@ -26,12 +27,8 @@ while ((line = Console.ReadLine()) != null)
     foreach (var window in Shown())
     {
         Console.WriteLine(window.Title);
-        var children = window.Children.ToList();
-        for (int i = 0; i + 1 < children.Count; i++)
-        {
-            if (children[i] is Label label && children[i + 1] is DropDown or Button)
-                Console.WriteLine($"  {label.Text}{(children[i + 1] is Button button ? $"[{button.Text}]" : ((DropDown)children[i + 1]).SelectedValue)}");
-        }
+        foreach (var (label, control) in Rows(window))
+            Console.WriteLine($"  {label.Text}{(control is Button button ? $"[{button.Text}]" : ((DropDown)control).SelectedValue)}");
     }
 }
 
@@ -50,25 +47,41 @@ foreach (var obj in doc.Objects)
 foreach (var layer in doc.Layers)
     Console.WriteLine($"layer \"{layer.Name}\" under \"{doc.Layers.FirstOrDefault(l => l.Id == layer.ParentLayerId)?.Name}\"");
 
-static System.Collections.Generic.IEnumerable<Window> Shown() => Application.Instance.Windows.Where(w => w.Visible).ToList();
+static IEnumerable<Window> Shown() => Application.Instance.Windows.Where(w => w.Visible).ToList();
+
+// Each row of a window: a label and the dropdown or button after it.
+static IEnumerable<(Label, Control)> Rows(Window window)
+{
+    var children = window.Children.ToList();
+    for (int i = 0; i + 1 < children.Count; i++)
+    {
+        if (children[i] is Label label && children[i + 1] is DropDown or Button)
+            yield return (label, children[i + 1]);
+    }
+}
 
 // A line equal to a visible button's text clicks it; a label's text followed by an item of the
 // dropdown after that label chooses the item.
 static bool Use(Window window, string line)
 {
-    var children = window.Children.ToList();
-    var button = children.OfType<Button>().FirstOrDefault(b => b.Visible && b.Text == line);
-    button?.PerformClick();
-    for (int i = 0; button == null && i + 1 < children.Count; i++)
+    foreach (var (label, control) in Rows(window))
     {
-        if (children[i] is Label label && children[i + 1] is DropDown dropDown && line.StartsWith(label.Text.Trim()))
+        if (control is Button button && button.Visible && button.Text == line)
+        {
+            button.PerformClick();
+            return true;
+        }
+        if (control is DropDown dropDown && line.StartsWith(label.Text.Trim()))
         {
             int index = dropDown.Items.ToList().FindIndex(item => item.Text == line.Substring(label.Text.Trim().Length).Trim());
             if (index >= 0)
-                return (dropDown.SelectedIndex = index) >= 0;
+            {
+                dropDown.SelectedIndex = index;
+                return true;
+            }
         }
     }
-    return button != null;
+    return false;
 }
 
 static string Show(Point3d p) => $"{p.X:0.###},{p.Y:0.###},{p.Z:0.###}";
