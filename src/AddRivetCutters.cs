@@ -69,7 +69,9 @@ namespace RivetsPro
             }
 
             var rgids = new List<object>();
-            var rgid = doc.Groups.Add("rivet-hole-cutters");
+            var rgid = doc.Groups.Find("rivet-hole-cutters");
+            if (rgid < 0)
+                rgid = doc.Groups.Add("rivet-hole-cutters");
 
             foreach (var rivet_instance in rivet_instances)
             {
