@@ -34,9 +34,10 @@ namespace RivetsPro
                 RivetForm.Show();
             }
 
-            catch (Exception)
+            catch (Exception except)
             {
-                Console.WriteLine("");
+                RhinoApp.WriteLine(except.ToString());
+                return Result.Failure;
             }
 
             return Result.Success;
