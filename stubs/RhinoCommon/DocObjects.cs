@@ -131,7 +131,7 @@ namespace Rhino.DocObjects.Tables
         internal GroupTable(RhinoDoc doc) => this.doc = doc;
 
         /// <summary>Adds a group; as in Rhino, a name already in use is refused with -1.</summary>
-        public int Add(string groupName) => Items.Contains(groupName) ? -1 : Append(groupName);
+        public int Add(string groupName) => Find(groupName) >= 0 ? -1 : Append(groupName);
 
         /// <summary>The index of the group of that name, or -1.</summary>
         public int Find(string groupName) => Items.IndexOf(groupName);
