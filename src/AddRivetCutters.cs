@@ -75,13 +75,13 @@ namespace RivetsPro
 
             foreach (var rivet_instance in rivet_instances)
             {
-                string str = rivet_instance.InstanceDefinition.Name;
+                string rivet_name = rivet_instance.InstanceDefinition.Name;
                 // Reads one character seven places from the end of the name. For "Blind_Rivet D4mm
                 // x 3" that is "4", so this only holds for single-digit diameters and lengths.
-                string rivet_dia = str.Substring(str.Length - 7, 1);
+                string rivet_dia = rivet_name.Substring(rivet_name.Length - 7, 1);
                 // Radius is half the diameter plus 0.15 mm of clearance: diameter 4 gives 2.15.
-                double dia = Convert.ToDouble(rivet_dia)/2 + 0.15; //small scale to insure hole cutter is larger than rivet dia
-                var circle = new Circle(plane, dia).ToNurbsCurve();
+                double radius = Convert.ToDouble(rivet_dia)/2 + 0.15; //small scale to insure hole cutter is larger than rivet dia
+                var circle = new Circle(plane, radius).ToNurbsCurve();
                 var surface = Extrusion.Create(circle, length, true);
 
                 // The cutter is built in millimetres and scaled to model units before the instance
@@ -93,9 +93,9 @@ namespace RivetsPro
                 var xform = rivet_instance.InstanceXform;
                 surface.Transform(xform);
 
-                var gid = doc.Objects.AddExtrusion(surface);
+                var cutter_id = doc.Objects.AddExtrusion(surface);
 
-                doc.Groups.AddToGroup(rgid, gid);
+                doc.Groups.AddToGroup(rgid, cutter_id);
             }
 
             doc.Views.Redraw();

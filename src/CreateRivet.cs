@@ -25,22 +25,22 @@ namespace RivetsPro
                 // The shank runs down the negative Z axis from the head, which sits at Z 0 and
                 // above.
                 double l = -rv.Length;
-                double dia = System.Convert.ToDouble(rv.Diameter) / 2;
+                double radius = System.Convert.ToDouble(rv.Diameter) / 2;
                 // Closed profile in the XZ plane, revolved about Z. It is the head, 1.5 mm wider
                 // than the radius, then the shank, then a 0.5 mm lip at the tip. The first and
                 // last points are equal so the polyline is closed.
                 List<Point3d> ptList = new List<Point3d>
                 {
-                    new Point3d(-dia - 1.5, 0, 0),
-                    new Point3d(-dia - 1.5, 0, 0.5),
-                    new Point3d(-dia, 0, 1),
-                    new Point3d(-dia + 0.5, 0, 1),
-                    new Point3d(-dia + 0.5, 0, l - 0.5),
-                    new Point3d(-dia - 0.5, 0, l - 0.5),
-                    new Point3d(-dia - 0.5,0, l),
-                    new Point3d(-dia, 0, l),
-                    new Point3d(-dia, 0,0),
-                    new Point3d(-dia -1.5, 0,0)
+                    new Point3d(-radius - 1.5, 0, 0),
+                    new Point3d(-radius - 1.5, 0, 0.5),
+                    new Point3d(-radius, 0, 1),
+                    new Point3d(-radius + 0.5, 0, 1),
+                    new Point3d(-radius + 0.5, 0, l - 0.5),
+                    new Point3d(-radius - 0.5, 0, l - 0.5),
+                    new Point3d(-radius - 0.5,0, l),
+                    new Point3d(-radius, 0, l),
+                    new Point3d(-radius, 0,0),
+                    new Point3d(-radius -1.5, 0,0)
                 };
                 var pc = new Polyline(ptList);
                 var rvLine = new Line(new Point3d(0.0, 0.0, 0.0), new Point3d(0.0, 0.0, 1.0));
@@ -56,22 +56,22 @@ namespace RivetsPro
             {
                 CounterSunk rv = new CounterSunk(size, length);
                 double l = -rv.Length;
-                double dia = System.Convert.ToDouble(rv.Diameter)/2;
+                double radius = System.Convert.ToDouble(rv.Diameter)/2;
 
                 // Countersunk profile: a 0.05 mm rim on top, with the head narrowing from the rim
                 // to the shank radius at Z -0.866.
                 List<Point3d> ptList = new List<Point3d>
                 {
-                    new Point3d(-dia - 1.5, 0, 0),
-                    new Point3d(-dia - 1.45, 0, 0.05),
-                    new Point3d(-dia + 0.45, 0, 0.05),
-                    new Point3d(-dia + 0.5, 0, 0),
-                    new Point3d(-dia + 0.5, 0, l - 0.5),
-                    new Point3d(-dia - 0.5, 0, l - 0.5),
-                    new Point3d(-dia - 0.5,0, l),
-                    new Point3d(-dia, 0, l),
-                    new Point3d(-dia, 0,-0.866),
-                    new Point3d(-dia -1.5, 0,0)
+                    new Point3d(-radius - 1.5, 0, 0),
+                    new Point3d(-radius - 1.45, 0, 0.05),
+                    new Point3d(-radius + 0.45, 0, 0.05),
+                    new Point3d(-radius + 0.5, 0, 0),
+                    new Point3d(-radius + 0.5, 0, l - 0.5),
+                    new Point3d(-radius - 0.5, 0, l - 0.5),
+                    new Point3d(-radius - 0.5,0, l),
+                    new Point3d(-radius, 0, l),
+                    new Point3d(-radius, 0,-0.866),
+                    new Point3d(-radius -1.5, 0,0)
                 };
 
                 var pc = new Polyline(ptList);

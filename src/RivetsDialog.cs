@@ -27,7 +27,7 @@ namespace RivetsPro
             };
 
 
-            Bitmap bmp1,bmp2;
+            Bitmap blindBitmap,countersunkBitmap;
             // These hold dropdown indices, not the sizes themselves. They are captured by the
             // lambdas below.
             int r_size = 0;
@@ -41,19 +41,19 @@ namespace RivetsPro
             // stream is null.
             var stream = assembly.GetManifestResourceStream("RivetsPro.EmbeddedResources.blind_rivet.png");
 
-            bmp1 = new Bitmap(stream);
+            blindBitmap = new Bitmap(stream);
 
             stream = assembly.GetManifestResourceStream("RivetsPro.EmbeddedResources.countersunk_rivet.png");
-            bmp2 = new Bitmap(stream);
+            countersunkBitmap = new Bitmap(stream);
 
             var imageView = new ImageView();
             if (r_type == 0)
             {
-                imageView.Image = bmp1;
+                imageView.Image = blindBitmap;
             }
             else
             {
-                imageView.Image = bmp2;
+                imageView.Image = countersunkBitmap;
             }
 
 
@@ -89,11 +89,11 @@ namespace RivetsPro
                 r_type = r_types.SelectedIndex;
                 if (r_types.SelectedIndex == 0)
                 {
-                    imageView.Image = bmp1;
+                    imageView.Image = blindBitmap;
                 }
                 else
                 {
-                    imageView.Image = bmp2;
+                    imageView.Image = countersunkBitmap;
                 }
             };
 
