@@ -41,7 +41,7 @@ namespace RivetsPro
                 {
                     // Matches the "Blind_Rivet" and "Countersunk_Rivet" prefixes that the Blind
                     // and CounterSunk names start with.
-                    if (idef.Name.Contains("Blind_Rivet") | idef.Name.Contains("Countersunk_Rivet"))
+                    if (idef.Name.Contains("Blind_Rivet") || idef.Name.Contains("Countersunk_Rivet"))
                     {
                         rivet_names.Add(idef.Name);
                     }
@@ -68,7 +68,6 @@ namespace RivetsPro
                 }
             }
 
-            var rgids = new List<object>();
             var rgid = doc.Groups.Find("rivet-hole-cutters");
             if (rgid < 0)
                 rgid = doc.Groups.Add("rivet-hole-cutters");

@@ -25,7 +25,7 @@ namespace RivetsPro
                 // The shank runs down the negative Z axis from the head, which sits at Z 0 and
                 // above.
                 double l = -rv.Length;
-                double radius = System.Convert.ToDouble(rv.Diameter) / 2;
+                double radius = Convert.ToDouble(rv.Diameter) / 2;
                 // Closed profile in the XZ plane, revolved about Z. It is the head, 1.5 mm wider
                 // than the radius, then the shank, then a 0.5 mm lip at the tip. The first and
                 // last points are equal so the polyline is closed.
@@ -56,7 +56,7 @@ namespace RivetsPro
             {
                 CounterSunk rv = new CounterSunk(size, length);
                 double l = -rv.Length;
-                double radius = System.Convert.ToDouble(rv.Diameter)/2;
+                double radius = Convert.ToDouble(rv.Diameter)/2;
 
                 // Countersunk profile: a 0.05 mm rim on top, with the head narrowing from the rim
                 // to the shank radius at Z -0.866.
@@ -109,7 +109,6 @@ namespace RivetsPro
             RhinoDoc doc = RhinoDoc.ActiveDoc;
 
             var oldOsnapModes = Rhino.ApplicationSettings.ModelAidSettings.OsnapModes;
-            int orient_count = 0;
             while (true)
             {
                 MouseCursor.SetToolTip("select surface or face");
@@ -185,8 +184,7 @@ namespace RivetsPro
                     Plane plane;
                     if (surface.FrameAt(u2, v2, out plane))
                     {
-                        Plane from = Plane.WorldXY;
-                        Transform xform= Transform.PlaneToPlane(from, plane);
+                        Transform xform= Transform.PlaneToPlane(Plane.WorldXY, plane);
 
                         //rhino populates rivet blocks layer with rivet instances by default
                         string layerName = "Block_Definitions";
@@ -212,7 +210,6 @@ namespace RivetsPro
 
                         doc.Views.RedrawEnabled = false;
 
-                        List<Brep> rtn_breps = breps;
                         var rivet_attributes = new List<ObjectAttributes>();
                         ObjectAttributes att = new ObjectAttributes()
                         {
@@ -231,8 +228,8 @@ namespace RivetsPro
                         // it, so a changed profile under the same name is not picked up.
                         if (testrivetdef == null)
                         {
-                            int di_id = doc.InstanceDefinitions.Add(Name, "rivet",
-                            new Point3d(0, 0, 0), rtn_breps, rivet_attributes);
+                            doc.InstanceDefinitions.Add(Name, "rivet",
+                            new Point3d(0, 0, 0), breps, rivet_attributes);
                         }
 
                         InstanceDefinition def = doc.InstanceDefinitions.Find(Name);
@@ -241,7 +238,6 @@ namespace RivetsPro
                         doc.Objects.AddInstanceObject(def.Index, xform);
                         RhinoDoc.ActiveDoc.EndUndoRecord(sn);
                         doc.Views.RedrawEnabled = true;
-                        orient_count++;
                     }
                 }
             }

@@ -34,9 +34,7 @@ namespace RivetsPro
             int r_length = 0;
             int r_type = 0;
 
-            Assembly assembly;
-
-            assembly = Assembly.GetExecutingAssembly();
+            var assembly = Assembly.GetExecutingAssembly();
             // The resource names must match the project's default namespace and folder, or the
             // stream is null.
             var stream = assembly.GetManifestResourceStream("RivetsPro.EmbeddedResources.blind_rivet.png");
@@ -104,7 +102,7 @@ namespace RivetsPro
             {
                 try
                 {
-                    int size = System.Convert.ToInt32(r_sizes.Items[r_size].Text);
+                    int size = Convert.ToInt32(r_sizes.Items[r_size].Text);
                     int length = Convert.ToInt32(r_lengths.Items[r_length].Text);
                     string type = r_types.Items[r_type].Text;
 
@@ -112,7 +110,7 @@ namespace RivetsPro
                     // cover the viewport. It is shown again when the loop ends.
                     Visible = false;
 
-                    CreateRivet Rivet = new CreateRivet(size, length,type);
+                    new CreateRivet(size, length,type);
 
                     Visible = true;
                 }
