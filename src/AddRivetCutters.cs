@@ -29,7 +29,7 @@ namespace RivetsPro
             // The cylinder starts at -length/2 on Z, so once extruded by length it is centred on
             // the rivet's insertion plane: with length 12 it runs from Z -6 to +6.
             Point3d origin = new Point3d(0, 0, -length/2);
-            Vector3d normal = new Vector3d(0, 0, 1);
+            Vector3d normal = Vector3d.ZAxis;
             Plane plane =new Plane(origin,normal);
 
             var idefs = doc.InstanceDefinitions;

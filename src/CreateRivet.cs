@@ -43,7 +43,7 @@ namespace RivetsPro
                     new Point3d(-radius -1.5, 0,0)
                 };
                 var pc = new Polyline(ptList);
-                var rvLine = new Line(new Point3d(0.0, 0.0, 0.0), new Point3d(0.0, 0.0, 1.0));
+                var rvLine = new Line(Point3d.Origin, new Point3d(0.0, 0.0, 1.0));
                 // A full 360° revolution, given in radians as 2π.
                 var surface = RevSurface.Create(pc, rvLine,0.0,(360*(Math.PI/180)));
                 var brep =  Brep.CreateFromRevSurface(surface, false, false);
@@ -75,7 +75,7 @@ namespace RivetsPro
                 };
 
                 var pc = new Polyline(ptList);
-                var rvLine = new Line(new Point3d(0.0, 0.0, 0.0), new Point3d(0.0, 0.0, 1.0));
+                var rvLine = new Line(Point3d.Origin, new Point3d(0.0, 0.0, 1.0));
                 var surface = RevSurface.Create(pc, rvLine, 0.0, (360 * (Math.PI / 180)));
                 var brep = Brep.CreateFromRevSurface(surface, false, false);
 
@@ -229,7 +229,7 @@ namespace RivetsPro
                         if (testrivetdef == null)
                         {
                             doc.InstanceDefinitions.Add(Name, "rivet",
-                            new Point3d(0, 0, 0), breps, rivet_attributes);
+                            Point3d.Origin, breps, rivet_attributes);
                         }
 
                         InstanceDefinition def = doc.InstanceDefinitions.Find(Name);
